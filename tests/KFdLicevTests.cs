@@ -33,16 +33,11 @@ namespace KFdLicevBD.Tests
             host.Abort();
         }
 
-        int Login(object pDataIN, out object pDataOUT, out string pStError)
-        {
-            return licev.ProgramLogin(pDataIN, out pDataOUT, out pStError);
-        }
-
         void Login()
         {
             object pDataOUT;
             string pStError;
-            Assert.Equal(0, Login(new object[] { "ana" }, out pDataOUT, out pStError));
+            Assert.Equal(0, licev.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
         }
 
         // The server loses every session, then serves again on the same port. Mono's listener waits
@@ -70,7 +65,7 @@ namespace KFdLicevBD.Tests
         {
             object pDataOUT;
             string pStError;
-            Assert.Equal(0, Login(new object[] { "ana" }, out pDataOUT, out pStError));
+            Assert.Equal(0, licev.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
             Assert.Equal(new object[] { "ana" }, pDataOUT);
         }
 
@@ -201,6 +196,8 @@ namespace KFdLicevBD.Tests
                 () => licev.AS_GetRecords("Fault", -1, out cuenta, 0, "", ref parametros, ref owner),
                 () => licev.AS_DataRequest("Fault", new object[] { "x" }),
                 () => licev.AS_GetProviderNames(),
+                () => licev.AS_GetParams("Fault", ref owner),
+                () => licev.AS_RowRequest("Fault", new object[] { 1 }, 0, ref owner),
                 () => licev.AS_Execute("Fault", "x", ref parametros, ref owner),
             };
             foreach (var llamada in llamadas)
@@ -260,11 +257,11 @@ namespace KFdLicevBD.Tests
         {
             object pDataOUT;
             string pStError;
-            Assert.Equal(1, Login(new object[] { "" }, out pDataOUT, out pStError));
+            Assert.Equal(1, licev.ProgramLogin(new object[] { "" }, out pDataOUT, out pStError));
             Assert.Equal("Falta el usuario", pStError);
-            Assert.Throws<COMException>(() => Login("ana", out pDataOUT, out pStError));
+            Assert.Throws<COMException>(() => licev.ProgramLogin("ana", out pDataOUT, out pStError));
             host.Abort();
-            Assert.Equal(0, Login(new object[] { "ana" }, out pDataOUT, out pStError));
+            Assert.Equal(0, licev.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
             Assert.Equal(0, pDataOUT);
             Assert.False(string.IsNullOrEmpty(pStError));
         }
