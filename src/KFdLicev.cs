@@ -65,19 +65,19 @@ namespace KFdLicevBD
             Set_Appserver(g_valueA, g_valueB);
 
             // This goes through the public ProgramLogin, so g_data_in is stored again with the
-            // same value. A communication failure here returns 0, which is not treated as a
-            // failure.
+            // same value. A communication failure here returns 1 too, with the failure's text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new COMException(g_Txterror); }
         }
         /// <summary>
         /// Stores the endpoint values so InicializaServer can build a fresh channel later. Each
-        /// call replaces the current channel.
+        /// call aborts and replaces the current channel.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) { ((IClientChannel)com).Abort(); }
             com = new ServiceWrapper<ServiceReference.IKFdLicevWCF>(valueA, valueB).Channel;
         }
 
@@ -175,9 +175,8 @@ namespace KFdLicevBD
             {
 
                 var ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref aParams, ref OwnerData);
-                // The caller's Params is reset to "" and does not receive the array returned
-                // through aParams.
-                Params = "";
+                // The caller's Params receives the array returned through aParams.
+                Params = aParams;
                 return ret;
                 
             }
@@ -188,13 +187,13 @@ namespace KFdLicevBD
             catch (CommunicationException)
             { InicializaServer();
             var ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref aParams, ref OwnerData);
-            Params = "";
+            Params = aParams;
             return ret;
             }
             catch (TimeoutException)
             { InicializaServer();
             var ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref aParams, ref OwnerData);
-            Params = "";
+            Params = aParams;
             return ret;
             }
             catch (Exception e)
@@ -370,13 +369,13 @@ namespace KFdLicevBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;	
+                return 1;	
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
 			{

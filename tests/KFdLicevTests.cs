@@ -261,7 +261,7 @@ namespace KFdLicevBD.Tests
             Assert.Equal("Falta el usuario", pStError);
             Assert.Throws<COMException>(() => licev.ProgramLogin("ana", out pDataOUT, out pStError));
             host.Abort();
-            Assert.Equal(0, licev.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
+            Assert.Equal(1, licev.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
             Assert.Equal(0, pDataOUT);
             Assert.False(string.IsNullOrEmpty(pStError));
         }
@@ -276,7 +276,7 @@ namespace KFdLicevBD.Tests
             Assert.Equal(new object[] { "" }, pDataOUT);
             Assert.Equal(new object[] { "" }, licev.AS_DataRequest("DBNull", DBNull.Value));
             licev.AS_GetRecords("DBNull", -1, out registros, 0, null, ref parametros, ref owner);
-            Assert.Equal("", parametros);
+            Assert.Equal(new object[] { "" }, parametros);
         }
         #endregion
     }
