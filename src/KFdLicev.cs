@@ -117,9 +117,8 @@ namespace KFdLicevBD
 			try
 			{
 				
-					var ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 					// A null result becomes DBNull.Value so COM receives a Null variant.
-					return (ret != null ) ? ret : DBNull.Value;
+					return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
 			} 
 			catch(FaultException e) 
 			{
@@ -128,14 +127,12 @@ namespace KFdLicevBD
 			catch(CommunicationException) 
 			{ 	
 				InicializaServer();
-				var ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				return (ret != null ) ? ret : DBNull.Value;
+				return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
 			}
             catch (TimeoutException)
             {
                 InicializaServer();
-                var ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (ret != null) ? ret : DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
 			catch(Exception e) 
 			{
@@ -355,9 +352,8 @@ namespace KFdLicevBD
 			{ g_data_in = p_data_in;
                 // p_data_in must be an object[]. Any other type throws InvalidCastException, which
                 // the last handler rethrows as a COMException.
-                object[] pDataINWCF = (object[])p_data_in;
                 object[] pDataOUT;
-                int itemp = com.ProgramLogin(pDataINWCF, out pDataOUT, out p_txtError);
+                int itemp = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return itemp;
             }
@@ -428,8 +424,7 @@ namespace KFdLicevBD
         {
             try
             {
-                DateTime rDate = com.BuscarFechaServidor();
-                return rDate;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -485,9 +480,8 @@ namespace KFdLicevBD
             {
                 // A null pArrPrograma passes through as null. Other non-array values fail the
                 // cast.
-                object[] pPrograma = (object[])pArrPrograma;
                 object[] pPathOUT;
-                com.BuscarPathProgramaArreglo(pPrograma, pStParams, pStTipUsua, pStCodUsua, out pPathOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pPathOUT);
                 pDataOUT = pPathOUT;
             }
             catch (FaultException e)
@@ -517,9 +511,7 @@ namespace KFdLicevBD
 		{
 			try
 			{
-				object[] pArrPrograma = (object[])pDataIN;
-				int itemp = com.GenerarRMT(pArrPrograma);
-				return itemp;
+				return com.GenerarRMT((object[])pDataIN);
 			}
 			catch(FaultException e)
 			{
@@ -545,8 +537,7 @@ namespace KFdLicevBD
 		{
 			try
 			{
-				object[] pArrPrograma = (object[])pDataIN;
-				com.AsignaEmpresa(pArrPrograma);
+				com.AsignaEmpresa((object[])pDataIN);
 				
 			}
 			catch(FaultException e)
@@ -575,9 +566,8 @@ namespace KFdLicevBD
         {
             try
             {
-                object[] pParametros = (object[])pDataIN;
                 object[] pDataOUTWCF;
-                int itemp = com.EjecutarSQL(pParametros, out pDataOUTWCF, out pStError);
+                int itemp = com.EjecutarSQL((object[])pDataIN, out pDataOUTWCF, out pStError);
                 pDataOUT = pDataOUTWCF;
                 return itemp;
 
@@ -589,19 +579,15 @@ namespace KFdLicevBD
 
             catch (CommunicationException)
             { InicializaServer();
-            // The input is cast again because locals from the try block are out of scope in a
-            // catch block.
-            object[] pParametros = (object[])pDataIN;
             object[] pDataOUTWCF;
-            int itemp = com.EjecutarSQL(pParametros, out pDataOUTWCF, out pStError);
+            int itemp = com.EjecutarSQL((object[])pDataIN, out pDataOUTWCF, out pStError);
             pDataOUT = pDataOUTWCF;
             return itemp; 
             }
             catch (TimeoutException)
             { InicializaServer();
-            object[] pParametros = (object[])pDataIN;
             object[] pDataOUTWCF;
-            int itemp = com.EjecutarSQL(pParametros, out pDataOUTWCF, out pStError);
+            int itemp = com.EjecutarSQL((object[])pDataIN, out pDataOUTWCF, out pStError);
             pDataOUT = pDataOUTWCF;
             return itemp;
             }
