@@ -157,9 +157,7 @@ namespace KFdLicevBD
             }
             
             object[] aParams;
-            // The DBNull test is always true once Params is an object[]. Only the array check
-            // decides which branch runs.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 aParams = (object[])Params;
             }
